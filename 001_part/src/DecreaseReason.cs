@@ -1,0 +1,4 @@
+/// <summary>
+/// Selects which delayed tail sound DecreaseFollowers arms.
+/// </summary>
+public enum DecreaseReason {Crash, Lost}
