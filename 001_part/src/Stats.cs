@@ -87,7 +87,7 @@ public class Stats : MonoBehaviour
     public bool GameStarted;
     public float TimeLimit;
 
-    public float TimeCoeff = 0.1f;
+    public float TimeCoeff = 10f;
 
     public int CurrentLevel;
     public int WispCount;
