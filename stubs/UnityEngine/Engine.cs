@@ -367,12 +367,13 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Drops repeats of the text just before, as outlined text draws its text many times.</summary>
 		static List<string> Distinct(List<string> texts)
 		{
 			List<string> once = new List<string>();
 			foreach (string text in texts)
 			{
-				if (!once.Contains(text))
+				if (once.Count == 0 || once[once.Count - 1] != text)
 				{
 					once.Add(text);
 				}
