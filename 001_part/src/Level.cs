@@ -174,15 +174,17 @@ public class Level : MonoBehaviour
 
         this.map.GenerateLevelItems(levelItemGenerator);
 
+		// The cap counts every wisp already on layer 1, so each tier's cap covers the tiers placed
+		// before it too; otherwise the later tiers find the chunks full.
 		levelItemGenerator.Item = this.MiscRareWisp;
 		levelItemGenerator.TotalItemsCount = this.stats.RareWispCount;
-		levelItemGenerator.MaxCountPerChunk = levelItemGenerator.TotalItemsCount / (levelItemGenerator.ChunkHeightCount * levelItemGenerator.ChunkWidthCount) + 1;
+		levelItemGenerator.MaxCountPerChunk = (this.stats.CommonWispCount + levelItemGenerator.TotalItemsCount) / (levelItemGenerator.ChunkHeightCount * levelItemGenerator.ChunkWidthCount) + 1;
 
         this.map.GenerateLevelItems(levelItemGenerator);
 
 		levelItemGenerator.Item = this.MiscEpicWisp;
 		levelItemGenerator.TotalItemsCount = this.stats.EpicWispCount;
-		levelItemGenerator.MaxCountPerChunk = levelItemGenerator.TotalItemsCount / (levelItemGenerator.ChunkHeightCount * levelItemGenerator.ChunkWidthCount) + 1;
+		levelItemGenerator.MaxCountPerChunk = this.stats.WispCount / (levelItemGenerator.ChunkHeightCount * levelItemGenerator.ChunkWidthCount) + 1;
 
         this.map.GenerateLevelItems(levelItemGenerator);
 

@@ -41,7 +41,7 @@ public static class Program
 		int wispChunks = size / 7;
 		for (int tier = 0; tier < 3; tier++)
 		{
-			Place(map, tier, 1, wispChunks, 4, 4 / (wispChunks * wispChunks) + 1, restrictions);
+			Place(map, tier, 1, wispChunks, 4, 4 * (tier + 1) / (wispChunks * wispChunks) + 1, restrictions);
 		}
 		for (int pickup = 3; pickup < 6; pickup++)
 		{
