@@ -42,9 +42,7 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		None,
-		Escape,
-		Space,
-		Return
+		Escape
 	}
 
 	public static class Input
