@@ -236,5 +236,9 @@ public class Host
 				output.WriteLine(o.name + "#" + k + " " + o.transform.position);
 			}
 		}
+		if (name != "" && !counts.ContainsKey(name))
+		{
+			output.WriteLine("nothing to act on: no object " + name);
+		}
 	}
 }
