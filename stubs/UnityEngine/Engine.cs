@@ -191,8 +191,7 @@ namespace UnityEngine
 				}
 				else
 				{
-					copy = (Component)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, null);
-					copy.Cloned();
+					copy = c.Copy();
 				}
 				Attach(go, copy);
 				map[c] = copy;

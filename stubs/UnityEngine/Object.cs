@@ -231,8 +231,15 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Called on a copy made by Instantiate, to drop what the original alone owns.
+		/// A field-by-field copy for Instantiate, without what the original alone owns.
 		/// </summary>
+		internal Component Copy()
+		{
+			Component copy = (Component)MemberwiseClone();
+			copy.Cloned();
+			return copy;
+		}
+
 		internal virtual void Cloned()
 		{
 		}
