@@ -102,9 +102,11 @@ public static class Scenes
 		return renderer;
 	}
 
-	static void Camera()
+	static GameObject Camera()
 	{
-		new GameObject("Main Camera").AddComponent<Camera>();
+		GameObject camera = new GameObject("Main Camera");
+		camera.AddComponent<Camera>();
+		return camera;
 	}
 
 	/// <summary>A menu screen: its script, the fade and a source for its clicks.</summary>
@@ -120,17 +122,14 @@ public static class Scenes
 
 	static void Logo()
 	{
-		GameObject camera = new GameObject("Main Camera");
-		camera.AddComponent<Camera>();
+		GameObject camera = Camera();
 		camera.AddComponent<GuiLogo>();
 		camera.AddComponent<CameraFade>();
 	}
 
 	static void MainMenu()
 	{
-		GameObject camera = new GameObject("Main Camera");
-		camera.AddComponent<Camera>();
-		camera.AddComponent<CameraLetterbox>();
+		Camera().AddComponent<CameraLetterbox>();
 		GameObject menu = new GameObject("GuiMainMenu");
 		GuiMainMenu script = Fill(menu.AddComponent<GuiMainMenu>());
 		menu.AddComponent<CameraFade>();
