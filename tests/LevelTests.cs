@@ -11,7 +11,7 @@ public class LevelTests
 		{
 			Assert.DoesNotContain("load GameMap", play.Run("wait 180", "press Start", "wait 95"));
 			Assert.Contains("load GameMap", play.Run("wait 30"));
-			Play.Guide.transform.position += new Vector3(12.5f, 0f, 12.5f);
+			Play.CentreGuide();
 			string hud = play.Run("press \"Disable tutorials\"", "wait 2");
 			Assert.True(hud.Contains("1 | Total: 0 | Now: 0"), play.Output);
 			string list = play.Run("list");

@@ -53,16 +53,24 @@ public sealed class Play : IDisposable
 	public static GuideWisp Guide { get { return Find<GuideWisp>("Guide"); } }
 
 	/// <summary>
+	/// Moves the guide from the cell corner where it spawns, in reach of the wisps of three cells,
+	/// to its cell's centre, out of reach of all.
+	/// </summary>
+	public static void CentreGuide()
+	{
+		Guide.transform.position += new Vector3(12.5f, 0f, 12.5f);
+	}
+
+	/// <summary>
 	/// Splash, main menu, Start, the level generated; the first tutorial open or closed. While the
-	/// tutorial holds the game, the guide moves from the cell corner where it spawns, in reach of
-	/// the wisps of three cells, to its cell's centre, out of reach of all.
+	/// tutorial holds the game, the guide is centred in its cell.
 	/// </summary>
 	public string ToLevel(bool disableTutorials = true)
 	{
 		string level = Run("wait 180", "press Start", "wait 125");
 		if (Stats.TutorialsOn)
 		{
-			Guide.transform.position += new Vector3(12.5f, 0f, 12.5f);
+			CentreGuide();
 		}
 		return level + (disableTutorials ? Run("press \"Disable tutorials\"", "wait 2") : "");
 	}
