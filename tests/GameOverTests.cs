@@ -17,11 +17,14 @@ public class GameOverTests
 		using (Play play = new Play())
 		{
 			play.Run("wait 180");
+			Play.Stats.MusicVolume = 0.5f;
 			string over = GameOver(play, 500000);
 			Assert.Contains("load GameOver", over);
 			Assert.Contains("Top Player: 1000000 | Almost Top Player: 750000 | Congratulations, you are third! | {Barely Top Player} | : 500000 | Barely Top Player: 400000 | Not Top Player: 150000 | [Continue]", over);
 			Assert.Contains("sound Happy unmuted", over);
 			Assert.Contains("{Ann}", play.Run("type Ann", "wait 1"));
+			play.Run("wait 100");
+			Assert.Equal(0.2f * 0.5f, Play.Find<AudioSource>("Happy").volume, 3);
 			Assert.Contains("load MainMenu", play.Run("press Continue", "wait 80"));
 			Assert.Contains("Top Player: 1000000 | Almost Top Player: 750000 | Ann: 500000 | Barely Top Player: 400000 | Not Top Player: 150000",
 				play.Run("wait 100", "press \"High Scores\"", "wait 90"));
@@ -43,10 +46,13 @@ public class GameOverTests
 			Assert.Contains("{Bottom Player}", Engine.Screen);
 			GameOver(play, 80000);
 			Assert.Equal(new[] { 150000, 80000 }, new[] { stats.Score4, stats.Score5 });
+			stats.MusicVolume = 0.5f;
 			string below = GameOver(play, 1000);
 			Assert.Equal(new[] { 150000, 75000 }, new[] { stats.Score4, stats.Score5 });
 			Assert.Contains("You did only 1000 points...", below);
 			Assert.Contains("sound Sad unmuted", below);
+			play.Run("wait 100");
+			Assert.Equal(0.2f * 0.5f, Play.Find<AudioSource>("Sad").volume, 3);
 			Assert.Contains("You got no points...", GameOver(play, 0));
 		}
 	}

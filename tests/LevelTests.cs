@@ -44,6 +44,7 @@ public class LevelTests
 			Vector3 camera = Camera.main.transform.position;
 			Assert.Equal(moved.x, camera.x, 3);
 			Assert.True(camera.y > moved.y && camera.z < moved.z);
+			Assert.Equal(moved.y + 30f, GameObject.Find("Sphere").transform.position.y, 3);
 		}
 	}
 
@@ -99,10 +100,13 @@ public class LevelTests
 	{
 		using (Play play = new Play())
 		{
+			play.Run("wait 180");
+			Play.Stats.MusicVolume = 0.5f;
 			play.ToLevel();
 			play.GatherHalf();
 			Assert.Contains("Portal activated...", play.Run("move Guide \"Portal Item\"", "button Fire1", "wait 100"));
 			Assert.Contains("This level: 60 | Best level: 60 | Sword chance: 0.00% | Total score: 60 ! | [Continue]", play.Run("wait 60"));
+			Assert.Equal(0.2f * 0.5f, Play.Find<AudioSource>("Happy").volume, 3);
 			Assert.Equal(60, Play.Stats.Score);
 			string next = play.Run("press Continue", "wait 100");
 			Assert.Contains("load GameMap", next);

@@ -340,7 +340,7 @@ public class AppScript : MonoBehaviour {
 			factor = _guideWisp.FollowersCount;
 			break;
 		case -1:
-			factor = (1.0f / _guideWisp.FollowersCount);
+			factor = (1.0f / Mathf.Max(1, _guideWisp.FollowersCount));
 			break;
 		default:
 			factor = 1;

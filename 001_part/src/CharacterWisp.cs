@@ -152,8 +152,8 @@ public class CharacterWisp : Wisp
                                 // Stop following.
                                 IsFollowing = false;
                                 // If the wisp ahead has dropped out, this wisp releases its type
-                                // slot and the guide's count, then falls back to targeting the
-                                // guide as an idle wisp.
+                                // slot, its place among the followers and the guide's count, then
+                                // falls back to targeting the guide as an idle wisp.
                                 _levelComponent.CheckWisp(Type, false);
                                 locator.Play();
                                 locator.renderer.enabled = true;
@@ -163,6 +163,7 @@ public class CharacterWisp : Wisp
                                     _guiHudComponent.TailLoseInfo = true;
                                 }
 
+                                _guideWispComponent.Followers.Remove(this);
                                 _guideWispComponent.DecreaseFollowers(DecreaseReason.Lost);
                                 target = stats.Target;
                             }
@@ -327,6 +328,7 @@ public class CharacterWisp : Wisp
                     // Stop following.
                     IsFollowing = false;
                     _levelComponent.CheckWisp(Type, false);
+                    _guideWispComponent.Followers.Remove(this);
                     _guideWispComponent.DecreaseFollowers(DecreaseReason.Lost);
                     target = stats.Target;
 

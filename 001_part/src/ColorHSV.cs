@@ -22,6 +22,7 @@ class ColorHSV {
 	}
 	
 	public ColorHSV(Color color) {
+		a = color.a;
 		float min_RGB = Mathf.Min(Mathf.Min(color.r, color.g), color.b);
 		float max_RGB = Mathf.Max(Mathf.Max(color.r, color.g), color.b);
 		float dRGB = max_RGB - min_RGB;

@@ -215,7 +215,7 @@ public class GuiBase : MonoBehaviour
 		{
 			if (lastToolTip != string.Empty)
 			{
-				SendMessage(GUI.tooltip + "OnMouseOut", SendMessageOptions.DontRequireReceiver);
+				SendMessage(lastToolTip + "OnMouseOut", SendMessageOptions.DontRequireReceiver);
 			}
 			if (GUI.tooltip != string.Empty && !jumpTimer.On)
 			{

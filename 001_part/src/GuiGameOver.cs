@@ -122,14 +122,14 @@ public class GuiGameOver : GuiBase
 			// Reached when the score is below fifth after the table update; _win picks which track
 			// fades out on Continue.
 			_sadSource.mute = false;
-			StartCoroutine(FadeAudio(2.0f, GuiBase.Fade.In, _sadSource, 0.0f, 0.2f));
+			StartCoroutine(FadeAudio(2.0f, GuiBase.Fade.In, _sadSource, 0.0f, stats.soundVolumes["sad"] * stats.MusicVolume));
 			_win = false;
 		}
 		else
 		{
 			_happySource.mute = false;
 			_gongSource.mute = false;
-			StartCoroutine(FadeAudio(2.0f, GuiBase.Fade.In, _happySource, 0.0f, 0.2f));
+			StartCoroutine(FadeAudio(2.0f, GuiBase.Fade.In, _happySource, 0.0f, stats.soundVolumes["happy"] * stats.MusicVolume));
 			_win = true;
 		}
 	}

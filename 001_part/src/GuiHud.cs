@@ -289,7 +289,7 @@ public class GuiHud : GuiBase
 				if(!_happyMusicPlaying)
 					{
 					_happySource.Play();
-					StartCoroutine(FadeAudio(2f, Fade.In, _happySource, 0f, 0.2f));
+					StartCoroutine(FadeAudio(2f, Fade.In, _happySource, 0f, stats.soundVolumes["score_happy"] * stats.MusicVolume));
 					_happyMusicPlaying = true;
 					}
 				GUI.DrawTexture(loadRect, GameMenuImage);

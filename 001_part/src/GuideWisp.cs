@@ -181,7 +181,7 @@ public class GuideWisp : Wisp
 			_oldPosition = transform.position;
 			
 			_sphereOffset.x = CurrentMove.x;
-			_sphereOffset.y = transform.position.y + 30f;
+			_sphereOffset.y = 30f;
 			_sphereOffset.z = CurrentMove.y;
 			_sphere.transform.position = transform.position + _sphereOffset;
 		}
