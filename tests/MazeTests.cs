@@ -55,33 +55,38 @@ public class MazeTests
 		Assert.Equal(open, seen.Count);
 	}
 
+	/// <summary>A cell open only to its corners shows up on about every other map, so twenty are made.</summary>
 	[Fact]
-	public void CastleMapLeavesNoKeysAndFlagsEachOpenCellsOpenNeighbours()
+	public void CastleMapLeavesNoKeysAndFlagsEachOpenCellsOpenNeighboursOfWhichOneSharesAnEdge()
 	{
-		IMap map = MapFactory.CreateMap(MapType.Castle);
-		map.GenerateMap(new CastleMapGenerator { Width = 30, Height = 25, ChunkSize = 5 });
-		Assert.Equal((30, 25), (map.Width, map.Height));
-		map.AddMiscKey(0, false, 1);
-		map.AddMiscKey(1, false, 1);
-		map.AddMiscKey(2, false, 1);
-		int walls = 0;
-		for (int i = 0; i < map.Height; i++)
+		for (int n = 0; n < 20; n++)
 		{
-			for (int j = 0; j < map.Width; j++)
+			IMap map = MapFactory.CreateMap(MapType.Castle);
+			map.GenerateMap(new CastleMapGenerator { Width = 30, Height = 25, ChunkSize = 5 });
+			Assert.Equal((30, 25), (map.Width, map.Height));
+			map.AddMiscKey(0, false, 1);
+			map.AddMiscKey(1, false, 1);
+			map.AddMiscKey(2, false, 1);
+			int walls = 0;
+			for (int i = 0; i < map.Height; i++)
 			{
-				ICell cell = map.Cells[i, j];
-				walls += cell.IsWall ? 1 : 0;
-				if (!cell.IsWall)
+				for (int j = 0; j < map.Width; j++)
 				{
-					Assert.False(cell.HasNoNeighbours);
-					for (int k = 0; k < 8; k++)
+					ICell cell = map.Cells[i, j];
+					walls += cell.IsWall ? 1 : 0;
+					if (!cell.IsWall)
 					{
-						Assert.Equal(Open(map, i + RowStep[k], j + ColumnStep[k]), cell.CheckNeighbours(Flags[k]));
+						Assert.False(cell.HasNoNeighbours);
+						Assert.True(Open(map, i - 1, j) || Open(map, i + 1, j) || Open(map, i, j - 1) || Open(map, i, j + 1));
+						for (int k = 0; k < 8; k++)
+						{
+							Assert.Equal(Open(map, i + RowStep[k], j + ColumnStep[k]), cell.CheckNeighbours(Flags[k]));
+						}
 					}
 				}
 			}
+			Assert.True(walls > 0);
 		}
-		Assert.True(walls > 0);
 	}
 
 	static int Count(IMap map, int key, int chunkCount, int chunk)

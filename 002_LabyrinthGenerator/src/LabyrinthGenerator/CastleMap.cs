@@ -19,14 +19,16 @@ namespace LabyrinthGenerator
         }
 
         /// <summary>
-        /// A door clears the wall and marks the cell, so a later wall path through the same cell
-        /// never sets the wall flag there. The door wins over any wall added in either order.
+        /// A door clears the wall and its wall mark and marks the cell, so a later wall path
+        /// through the same cell never sets the wall flag there. The door wins over any wall added
+        /// in either order.
         /// </summary>
         private void AssignCell(Cell cell, int value, bool door)
         {
             if (door)
             {
                 cell.SetMisc(_miscDoor, true);
+                cell.SetMisc(value, false);
                 cell.IsWall = false;
             }
             else
@@ -272,8 +274,8 @@ namespace LabyrinthGenerator
                 for (int j = 0; j < Width; j++)
                 {
                     Cell cell = _cells[i, j];
-                    cell.Row = (byte)i;
-                    cell.Column = (byte)j;
+                    cell.Row = i;
+                    cell.Column = j;
 
                     if (!cell.IsWall)
                     {
@@ -327,12 +329,19 @@ namespace LabyrinthGenerator
                     Cell cell = _cells[i, j];
                     if (!cell.IsWall)
                     {
-                        // HasEdgeNeighbours tests the AND of flags that share no bits. The mask is
-                        // 0, so the test is always true, and only cells with no neighbours are
-                        // removed.
+                        // A cell open only to its corners can't be reached either. Only its
+                        // corner neighbours see it open, so they see it closed now.
                         if (cell.HasNoNeighbours || !cell.HasEdgeNeighbours)
                         {
                             cell.IsWall = true;
+                            if (i > 0 && j > 0)
+                                _cells[i - 1, j - 1].ClearNeighbours(Adj.SE);
+                            if (i > 0 && j < Width - 1)
+                                _cells[i - 1, j + 1].ClearNeighbours(Adj.SV);
+                            if (i < Height - 1 && j > 0)
+                                _cells[i + 1, j - 1].ClearNeighbours(Adj.NE);
+                            if (i < Height - 1 && j < Width - 1)
+                                _cells[i + 1, j + 1].ClearNeighbours(Adj.NV);
                         }
                     }
                 }

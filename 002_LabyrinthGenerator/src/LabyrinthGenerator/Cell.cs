@@ -170,11 +170,16 @@ namespace LabyrinthGenerator
             _neighbours |= input;
         }
 
+        public void ClearNeighbours(byte input)
+        {
+            _neighbours &= (byte)~input;
+        }
+
         public bool HasEdgeNeighbours
         {
             get
             {
-                return CheckNeighbours((byte)(Adj.N & Adj.V & Adj.S & Adj.E));
+                return (_neighbours & (Adj.N | Adj.V | Adj.S | Adj.E)) != 0;
             }
         }
 

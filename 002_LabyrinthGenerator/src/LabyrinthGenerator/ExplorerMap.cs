@@ -250,8 +250,7 @@ namespace LabyrinthGenerator
         }
 
         /// <summary>
-        /// Records which of the eight surrounding cells are open. Walls get flags too, and the
-        /// (byte) casts go back into int properties.
+        /// Records which of the eight surrounding cells are open. Walls get flags too.
         /// </summary>
         private void OptimizeMap()
         {
@@ -261,8 +260,8 @@ namespace LabyrinthGenerator
                 for (int j = 0; j < Width; j++)
                 {
                     Cell cell = _cells[i, j];
-                    cell.Row = (byte)i;
-                    cell.Column = (byte)j;
+                    cell.Row = i;
+                    cell.Column = j;
 
                     if (i > 0)
                     {
