@@ -85,7 +85,6 @@ public class GuiBase : MonoBehaviour
 	protected void DrawCursor()
 	{
 		cursorRect.x = Input.mousePosition.x - (cursorSizeX / 2);
-		#pragma warning disable 0219
 		// GUI y grows downward while mouse y grows upward, and subtracting half the size centers
 		// the texture on the pointer.
 		cursorRect.y = Screen.height - Input.mousePosition.y - (cursorSizeY / 2);

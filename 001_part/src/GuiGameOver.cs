@@ -136,7 +136,6 @@ public class GuiGameOver : GuiBase
 
 	public override void OnGUI()
 	{
-		#pragma warning disable 219
 		// Unlocked every frame so the pointer can reach the field and the button.
 		Screen.lockCursor = false;
 		GUI.skin = customSkin;

@@ -6,10 +6,7 @@ namespace LabyrinthGenerator
     /// </summary>
     sealed class CastleMap : Map
     {
-        /// <summary>
-        /// _miscDoor has no initialiser, so its key is 0, distinct from seed 1 and wall 2.
-        /// </summary>
-        readonly int _miscDoor;
+        readonly int _miscDoor = 0;
         readonly int _miscSeed = 1;
         readonly int _miscWall = 2;
 
