@@ -148,7 +148,7 @@ public class AppScript : MonoBehaviour {
 
 		Camera camera = GameObject.Find("Main Camera").camera;
 		
-		float screenAspect = (float)Screen.width / (float)Screen.height;
+		float screenAspect = (float)Screen.width / Screen.height;
 		// Only exact 4:3 and 16:10 screens are banded, both to 16:9: 4:3 with height 0.75 gives 4
 		// / 2.25 = 1.78; 16:10 with 0.9 gives 1.6 / 0.9 = 1.78. Other aspects keep the full
 		// viewport.
@@ -294,7 +294,7 @@ public class AppScript : MonoBehaviour {
 	public void UpdateCompletionLevel(int followers) {
 		// Percent of the level's wisps following; 5 of 10 gives 50, which meets the 50 needed and
 		// opens the portal.
-		CompletionLevel = ((float)followers / (float)stats.WispCount) * 100.0f;
+		CompletionLevel = ((float)followers / stats.WispCount) * 100.0f;
 		CurrentScore = CalculateScore();
 		CheckOpenPortal();
 	}
@@ -429,7 +429,7 @@ public class AppScript : MonoBehaviour {
 	public void CheckGameOver() {
 		// Ends once the remaining share drops to CompletionNeeded or below; 10 wisps with 5 left
 		// gives 50 ≤ 50.
-		if(((double)RemainingWisps / (double)stats.WispCount) * 100 <= CompletionNeeded) {
+		if(((double)RemainingWisps / stats.WispCount) * 100 <= CompletionNeeded) {
 			FadeOutMusic();
 			EndGame(true, false);
 		}

@@ -4,7 +4,7 @@ using UnityEngine;
 public class CameraLetterbox : MonoBehaviour {
 	void Start() {
 		float nativeAspect = 16.0f/9.0f; // i.e. 1920x1080
-		float current = (float)Screen.width/(float)Screen.height;
+		float current = (float)Screen.width/Screen.height;
 		
 		// Below 1 the screen is narrower than 16:9; 4:3 gives 0.75, a band 0.75 high starting at y
 		// 0.125. Wider screens keep the full viewport.

@@ -193,7 +193,7 @@ public class CharacterWisp : Wisp
     /// </summary>
     protected void UpdateLook()
     {
-        float factor = 1 - ((float)_lives / (float)stats.MaxCharacterLives);
+        float factor = 1 - ((float)_lives / stats.MaxCharacterLives);
 
         // Change material.
         if (IsFollowing)

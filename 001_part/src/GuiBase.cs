@@ -61,7 +61,7 @@ public class GuiBase : MonoBehaviour
 		
 		width = Screen.width;
 		height = Screen.height;
-		float aspectRatio = (float)Screen.width / (float)Screen.height;
+		float aspectRatio = (float)Screen.width / Screen.height;
 
 		// Only 4:3 and 16:10 screens get a shorter centered band. At 1024x768 the height is 576,
 		// heightOffset is 96, and loadRect gets y 95 and height 578.

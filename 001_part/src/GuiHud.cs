@@ -92,9 +92,9 @@ public class GuiHud : GuiBase
 		
 		_appComponent = (AppScript) GameObject.Find("AppObject").GetComponent("AppScript");
 		
-		_timeBar = (GameObject) GameObject.Find("TimeProgress");
-		_wispBar = (GameObject) GameObject.Find("WispProgress");
-		_scoreBar = (GameObject) GameObject.Find("ScoreProgress");
+		_timeBar = GameObject.Find("TimeProgress");
+		_wispBar = GameObject.Find("WispProgress");
+		_scoreBar = GameObject.Find("ScoreProgress");
 		
 		// Positions depend on width, height and heightOffset from the base class, so they are
 		// fixed at Start and do not follow later resolution changes.

@@ -38,7 +38,7 @@ public class GuiLogo : MonoBehaviour {
 		_alphaOff = new Color(0f, 0f, 0f, 0f);
 		_alphaOn = new Color(0f, 0f, 0f, 1f);
 		
-		CameraFade cameraScript = (CameraFade) this.GetComponent<CameraFade>();
+		CameraFade cameraScript = this.GetComponent<CameraFade>();
 		cameraScript.SetScreenOverlayColor(_alphaOn);
 		cameraScript.StartFade(_alphaOff, 1f);
 		}
@@ -51,7 +51,7 @@ public class GuiLogo : MonoBehaviour {
 		// flag keeps it from restarting.
 		if(_timer.Difference() > LogoShowTime - 1f && !_fadeout)
 			{
-			CameraFade cameraScript = (CameraFade) this.GetComponent<CameraFade>();
+			CameraFade cameraScript = this.GetComponent<CameraFade>();
 			cameraScript.SetScreenOverlayColor(_alphaOff);
 			cameraScript.StartFade(_alphaOn, 1f);
 			_fadeout = true;

@@ -1118,7 +1118,7 @@ public class Level : MonoBehaviour
 		
 		// The portal starts disabled. Its material and light are cached for the pulse in Glow.
 		this.portal = this.GenerateObject(this.portalItem, "Portal Item", finishPosition.Row * _spacing + w, 20.0f, finishPosition.Column * _spacing + w);
-		(this.portal.GetComponent<PickupItem>() as PickupItem).IsEnabled = false;
+		this.portal.GetComponent<PickupItem>().IsEnabled = false;
 
 		Renderer[] renderers1 = this.portal.GetComponentsInChildren<Renderer>();
 		

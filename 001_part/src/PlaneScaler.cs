@@ -7,7 +7,7 @@ public class PlaneScaler : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		float ratio = ((float)Screen.width)/((float)Screen.height);
+		float ratio = ((float)Screen.width)/Screen.height;
 	
 		Vector3 vec = transform.localScale;
 		// Uniform scale by screen ratio against 16:9; a 4:3 screen gives 1.333 / 1.778 = 0.75.
