@@ -307,8 +307,8 @@ public class GuiBase : MonoBehaviour
 		// Alpha is forced to 0.7; this needs scene objects named Sphere, carrying a DimLight, and
 		// SphereParticles.
 		color.a = 0.7f;
-		GameObject spherePrefab = GameObject.Find("Sphere");
-		spherePrefab.GetComponent<DimLight>().FireFlyLight.color = color;
+		GameObject sphere = GameObject.Find("Sphere");
+		sphere.GetComponent<DimLight>().FireFlyLight.color = color;
 		GameObject.Find("SphereParticles").GetComponent<ParticleSystem>().startColor = color;
 	}
 	#endregion

@@ -32,11 +32,11 @@ public class GuiMainMenu : GuiBase {
 		
 		// Reuses an existing StatsObject, so only one copy exists when coming back to the menu
 		// from another scene.
-		GameObject o = GameObject.Find("StatsObject");
-        if (o == null) 
+		GameObject statsObject = GameObject.Find("StatsObject");
+        if (statsObject == null) 
 			{
-            o = (GameObject) Instantiate(statsPrefab);
-            o.name = "StatsObject";
+            statsObject = (GameObject) Instantiate(statsPrefab);
+            statsObject.name = "StatsObject";
 			}
 		}
 	

@@ -247,11 +247,11 @@ public class Level : MonoBehaviour
 	/// </summary>
 	public bool CheckWisp(int type, bool follow)
 	{
-		bool flag = false;
+		bool allowed = false;
 
 		switch(type)
 		{
-			case 0: // COMMON
+			case (int)WispType.Common:
 			{
 				if(follow)
 				{
@@ -262,15 +262,15 @@ public class Level : MonoBehaviour
 					this._commonWispCount++;
 				}
 
-				flag = true;
+				allowed = true;
 
 				break;
 			}
-			case 1: // RARE
+			case (int)WispType.Rare:
 			{
 				if(this._commonWispCount > 0)
 				{
-					flag = false;
+					allowed = false;
 				}
 				else
 				{
@@ -283,16 +283,16 @@ public class Level : MonoBehaviour
 						this._rareWispCount++;
 					}
 
-					flag = true;
+					allowed = true;
 				}
 
 				break;
 			}
-			case 2: // EPIC
+			case (int)WispType.Epic:
 			{
 				if(this._rareWispCount > 0 || this._commonWispCount > 0)
 				{
-					flag = false;
+					allowed = false;
 				}
 				else
 				{
@@ -305,7 +305,7 @@ public class Level : MonoBehaviour
 						this._epicWispCount++;
 					}
 
-					flag = true;
+					allowed = true;
 				}
 
 				break;
@@ -330,16 +330,16 @@ public class Level : MonoBehaviour
 			GameObject.Find("LevelBackground").renderer.material = this.completedMaterial;
 		}
 
-		return flag;
+		return allowed;
 	}
 
-	private GameObject GenerateObject(GameObject pObj, string name, float x, float y, float z)
+	private GameObject GenerateObject(GameObject prefab, string name, float x, float y, float z)
 	{
 		this._reusableVector.x = x;
 		this._reusableVector.y = y;
 		this._reusableVector.z = z;
 
-		GameObject generatedObject = (GameObject)Instantiate(pObj, this._reusableVector, Quaternion.identity);
+		GameObject generatedObject = (GameObject)Instantiate(prefab, this._reusableVector, Quaternion.identity);
 		generatedObject.name = name;
 
 		this._generatedObjects.Add(generatedObject);
@@ -509,7 +509,7 @@ public class Level : MonoBehaviour
 		//effects
 		int outerSpace = 6;
 
-		int weatherType = UnityEngine.LayerMask.NameToLayer("Woods");
+		int woodsLayer = UnityEngine.LayerMask.NameToLayer("Woods");
 		int wallsCounter = 0;
 
 		// Environment indices pick the weather: 2 and 3 snow, 4 and 5 sand, 6, 7, 11 and 12 rain
@@ -835,7 +835,7 @@ public class Level : MonoBehaviour
 				if(i < 0 || i >= this.map.Height || j < 0 || j >= this.map.Width)
 				{
 					GameObject treeInstance = this.GenerateObject(this.GetRandomTree(environment), "Tree", i * _spacing + w, _spacing * UnityEngine.Random.Range(1.0f, 1.4f), j * _spacing + w);
-					this.SetLayerRecursively(treeInstance, weatherType);
+					this.SetLayerRecursively(treeInstance, woodsLayer);
 					
 					Renderer[] renderers= treeInstance.GetComponentsInChildren<Renderer>();
 
@@ -1120,9 +1120,9 @@ public class Level : MonoBehaviour
 		this.portal = this.GenerateObject(this.portalItem, "Portal Item", finishPosition.Row * _spacing + w, 20.0f, finishPosition.Column * _spacing + w);
 		this.portal.GetComponent<PickupItem>().IsEnabled = false;
 
-		Renderer[] renderers1 = this.portal.GetComponentsInChildren<Renderer>();
+		Renderer[] portalRenderers = this.portal.GetComponentsInChildren<Renderer>();
 		
-		foreach(Renderer renderer in renderers1)
+		foreach(Renderer renderer in portalRenderers)
 		{
 			if(renderer.material.HasProperty("_GlowFactor"))
 			{

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class Portal : PickupItem
 {
-    private ParticleSystem p;
+    private ParticleSystem particles;
     private bool IsActive;
 
     public override void Start()
@@ -14,7 +14,7 @@ public class Portal : PickupItem
         // The portal does not react to the guide until something elsewhere enables it.
         IsEnabled = false;
         IsActive = false;
-        p = GameObject.Find("PortalParticles").GetComponent<ParticleSystem>();
+        particles = GameObject.Find("PortalParticles").GetComponent<ParticleSystem>();
     }
 
     public override void Awake()
@@ -30,7 +30,7 @@ public class Portal : PickupItem
             {
                 // Play() is called every frame while completed. IsActive keeps the tutorial or
                 // message from firing more than once per activation.
-                p.Play();
+                particles.Play();
                 if (!IsActive)
                 {
                     IsActive = true;
@@ -50,7 +50,7 @@ public class Portal : PickupItem
             {
                 // If completion is lost, the portal resets so it announces itself again when the
                 // level is next completed.
-                p.Stop();
+                particles.Stop();
                 IsActive = false;
             }
         }

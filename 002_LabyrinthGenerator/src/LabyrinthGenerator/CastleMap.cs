@@ -85,7 +85,7 @@ namespace LabyrinthGenerator
                 {
                     WallStarter ws1 = wallStarterArray[i, j];
                     WallStarter ws2 = null;
-                    bool horizonatalMove = false;
+                    bool horizontalMove = false;
                     int wsLength = 0;
                     int doorWsLength = -1;
 
@@ -93,7 +93,7 @@ namespace LabyrinthGenerator
                     if (j + 1 < Width / chunk)
                     {
                         ws2 = wallStarterArray[i, j + 1];
-                        horizonatalMove = random.Next(2) == 1;
+                        horizontalMove = random.Next(2) == 1;
                         // The length counts the wall cells strictly between the two seeds,
                         // including the corner of an L path.
                         wsLength = ws1.Length(ws2);
@@ -112,7 +112,7 @@ namespace LabyrinthGenerator
                                     AssignCell(_cells[ws1.Row, k], _miscWall, doorWsLength == wsLengthCounter++);
                                 }
                             }
-                            else if (horizonatalMove)
+                            else if (horizontalMove)
                             {
                                 if (ws1.Row < ws2.Row)
                                 {
@@ -165,11 +165,11 @@ namespace LabyrinthGenerator
                         }
                     }
 
-                    // See Veritcally
+                    // See Vertically
                     if (i + 1 < Height / chunk)
                     {
                         ws2 = wallStarterArray[i + 1, j];
-                        horizonatalMove = random.Next(2) == 1;
+                        horizontalMove = random.Next(2) == 1;
                         wsLength = ws1.Length(ws2);
                         if (wsLength > 0)
                         {
@@ -184,7 +184,7 @@ namespace LabyrinthGenerator
                                     AssignCell(_cells[k, ws1.Column], _miscWall, doorWsLength == wsLengthCounter++);
                                 }
                             }
-                            else if (horizonatalMove)
+                            else if (horizontalMove)
                             {
                                 if (ws1.Column < ws2.Column)
                                 {

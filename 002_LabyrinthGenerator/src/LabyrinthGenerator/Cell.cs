@@ -8,12 +8,12 @@ namespace LabyrinthGenerator
     /// </summary>
     public class Adj
     {
-        public static readonly byte NV = 1;    // north vertex
+        public static readonly byte NV = 1;    // north west
         public static readonly byte N = 2;     // north
         public static readonly byte NE = 4;    // north east
-        public static readonly byte V = 8;     // vertical
+        public static readonly byte V = 8;     // west
         public static readonly byte E = 16;     // east
-        public static readonly byte SV = 32;    // south vertex
+        public static readonly byte SV = 32;    // south west
         public static readonly byte S = 64;     // south
         public static readonly byte SE = 128;   // south east
     }
@@ -146,17 +146,17 @@ namespace LabyrinthGenerator
         /// </summary>
         public bool IsValidCell(List<int> conditions)
         {
-            bool flag = true;
+            bool valid = true;
             foreach (int key in conditions)
             {
                 if (_misc[key].Value)
                 {
-                    flag = false;
+                    valid = false;
                     break;
                 }
             }
 
-            return flag && !IsWall;
+            return valid && !IsWall;
         }
 
         public bool CheckNeighbours(byte input)
