@@ -141,9 +141,7 @@ public class GuiBase : MonoBehaviour
 	/// </summary>
 	public static void DrawText(Rect rect, string text, GUIStyle style, Color glowColor)
 	{
-		Color inverseColor = style.normal.textColor;
-
-		Color glowAux = inverseColor;
+		Color glowAux = style.normal.textColor;
 		glowAux.a = 0.05f;
 		DrawTextOutline (rect, text, 6, style, glowAux);
 		glowAux.a = 0.15f;

@@ -298,7 +298,7 @@ public class GuiHud : GuiBase
 			else
 				{
 				Screen.lockCursor = true;
-				if(!(CurrentMessage == null))
+				if(CurrentMessage != null)
 					GUI.DrawTexture(messageRect, CurrentMessage);
 				DrawText(levelRect, (stats.CurrentLevel + 1).ToString(), LevelStyle, GlowColor);
 				

@@ -264,12 +264,12 @@ public class Stats : MonoBehaviour
     {
         if (PlayerPrefs.HasKey("WeatherOn"))
         {
-            WeatherOn = ((PlayerPrefs.GetInt("WeatherOn") == 1) ? true : false);
+            WeatherOn = PlayerPrefs.GetInt("WeatherOn") == 1;
         }
 
         if (PlayerPrefs.HasKey("TutorialsOn"))
         {
-            TutorialsOn = ((PlayerPrefs.GetInt("TutorialsOn") == 1) ? true : false);
+            TutorialsOn = PlayerPrefs.GetInt("TutorialsOn") == 1;
         }
 
         if (PlayerPrefs.HasKey("MouseSpeed"))
